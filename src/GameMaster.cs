@@ -187,7 +187,7 @@ public class GameMaster : MonoBehaviour
             turnStatus = TURN_STATUS.START;
             foreach (NumberController num in numbersInBoard)
             {
-                if (num.status != NumberController.NUMBER_STATUS.STOP)
+                if (num.status != NumberController.NUMBER_STATUS.NONE)
                 {
                     turnStatus = TURN_STATUS.MOVEING_NUMBER;
                     break;
@@ -1280,7 +1280,7 @@ public class GameMaster : MonoBehaviour
         NumberController nc = temp.GetComponent<NumberController>();
         nc.SetNumber(num);
         nc.Type = NumberController.NUMBER_TYPE.NUMBER;
-        nc.DropOffOnSc(sc);
+        nc.DropOffOnSc(sc, false);
         nc.SetTarget(isTarget);
     }
     protected virtual NumberController CreateObstacle(int num, SquareController sc, NumberController.NUMBER_TYPE type, bool isTarget)

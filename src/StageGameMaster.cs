@@ -178,6 +178,7 @@ public class StageGameMaster : GameMaster
     public void StartGameAfterTutorial()
     {
         isPlaying = true;
+        PlayerPrefs.SetInt("Tutorial", 1);
     }
 
     public override void CreateNumberGroup(ReserveSquareController rsc)
