@@ -149,8 +149,9 @@ static class Scenes
 
 		var ui = Obj("Canvas");
 		gm.scoreText = Txt(ui, "ScoreText", "0");
-		// A stage keeps no high score: its text is linked but out of sight.
-		gm.highScoreText = Txt(stage ? Obj("Unused", ui, false) : ui, "HighScoreText");
+		// A stage keeps no high score and shows no result score: their texts are linked but out of sight.
+		var unused = stage ? Obj("Unused", ui, false) : ui;
+		gm.highScoreText = Txt(unused, "HighScoreText");
 		gm.TotalCoinText = Txt(ui, "CoinText");
 		gm.gettingcoinText = Txt(ui, "GettingCoinText");
 		var goals = Obj("Goals", ui);
@@ -245,7 +246,7 @@ static class Scenes
 		var cc = sg.clearPanelContent = Obj("ClearContent", clear, false);
 		Txt(cc, "Title", "Clear!");
 		sg.clearStageNoText = Txt(cc, "StageNoText");
-		gm.resultScoreText = Txt(cc, "ResultScoreText");
+		gm.resultScoreText = Txt(unused, "ResultScoreText");
 		var next = Btn(cc, "NextStageButton", "Next stage");
 		next.AddClick(next.gameObject.AddComponent<NextStage>(), "Load");
 		LoadBtn(cc, "MapButton", "Map", "map");

@@ -1365,7 +1365,7 @@ public class GameMaster : MonoBehaviour
 
     public void TurnsBack(int count)
     {
-        // Score, play time, board numbers and reserve groups are cleared first. This way CreateAll
+        // Score, coins, play time, board numbers and reserve groups are cleared first. This way CreateAll
         // rebuilds from an empty board rather than adding on top.
         Initialize();
         CreateAll(count);
@@ -1385,6 +1385,7 @@ public class GameMaster : MonoBehaviour
         score = 0;
         isHighScore = false;
         playTime = 0f;
+        GetCoin(-coin);
         InitializeBoard();
         foreach (ReserveSquareController rsc in reserveSquare)
         {

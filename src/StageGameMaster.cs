@@ -132,8 +132,8 @@ public class StageGameMaster : GameMaster
         DispStar();
 
         // This loads the saved best only after the first SetStarCount. From here on, stars only
-        // pay coins when they beat the saved best.
-        preStarCount = GetPreStarCount();
+        // pay coins when they beat the saved best and the stars a resumed game already paid.
+        preStarCount = Mathf.Max(preStarCount, GetPreStarCount());
 
         SetFirstNormas();
         DispNorma();
@@ -1058,6 +1058,7 @@ public class StageGameMaster : GameMaster
         InitializeDeleteIcons();
         DispDeleteCountAllCount();
         starCount = s.starcount;
+        preStarCount = Mathf.Max(preStarCount, starCount);
         SetStarCount();
         DispStar();
 
