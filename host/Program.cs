@@ -54,11 +54,11 @@ static class Program
 	{
 		EngineHost.Frame();
 		foreach (var au in Object.FindObjectsOfType<AudioSource>())
-			if (au.lastOneShot)
-			{
-				Console.WriteLine("sound: " + au.lastOneShot.name);
-				au.lastOneShot = null;
-			}
+		{
+			foreach (var clip in au.oneShots)
+				Console.WriteLine("sound: " + clip.name);
+			au.oneShots.Clear();
+		}
 	}
 
 	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);

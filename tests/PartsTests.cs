@@ -485,21 +485,21 @@ namespace PartsTests
 			b.bonusSe2 = AudioClip.Create("bonusTrans");
 			EngineHost.Frame();
 			b.PlayBonusSe();
-			Assert.Same(b.bonusSe, au.lastOneShot);
+			Assert.Same(b.bonusSe, au.oneShots.Last());
 			b.PlayBonusTransSe();
-			Assert.Same(b.bonusSe2, au.lastOneShot);
+			Assert.Same(b.bonusSe2, au.oneShots.Last());
 		}
 
 		[Fact]
 		public void AllEraseEffectPlaysItsParticlesAndSound()
 		{
 			var seAudio = Se().GetComponent<AudioSource>();
-			seAudio.lastOneShot = null;
+			seAudio.oneShots.Clear();
 			var fx = Make<AllEraseEffect>("AllErase");
 			fx.ps = fx.gameObject.AddComponent<ParticleSystem>();
 			fx.playPs();
 			Assert.True(fx.ps.isPlaying);
-			Assert.Equal("allEraseSe", seAudio.lastOneShot.name);
+			Assert.Equal("allEraseSe", seAudio.oneShots.Last().name);
 		}
 
 		// NormaSum asks the scene's GameMaster to show its goals again in the chosen design, and plays its sound.
@@ -522,7 +522,7 @@ namespace PartsTests
 				n.SetNextSum();
 				Assert.Equal(new[] { sheet0[2], sheet0[0], sheet0[3], sheet0[1] }, gm.normaImages.Select(i => i.sprite));
 				n.PlayNextNumSe();
-				Assert.Same(n.nextNumSe, n.audioS.lastOneShot);
+				Assert.Same(n.nextNumSe, n.audioS.oneShots.Last());
 			}
 			finally
 			{
@@ -557,9 +557,9 @@ namespace PartsTests
 			au.clip = AudioClip.Create("click");
 			var c = go.AddComponent<ColCountController>();
 			c.Change();
-			Assert.Null(au.lastOneShot);
+			Assert.Empty(au.oneShots);
 			c.Change();
-			Assert.Same(au.clip, au.lastOneShot);
+			Assert.Same(au.clip, au.oneShots.Last());
 		}
 
 		// A temporary message shows the next time the dialog opens; after closing, the default comes back.

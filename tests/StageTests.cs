@@ -198,6 +198,7 @@ public class StageTests
 		Assert.Equal(". . X . .", Row(s[1], 2));
 		Assert.Equal(". . . S12* .", Row(s[1], 1));
 		Assert.Equal(12, Score(s[1]));
+		Assert.Contains("sound: breakobstSe", o);
 		Assert.Equal(1, (int)run.Prefs["GimmickTutorialSTONE"]);
 		Assert.Equal(1, (int)run.Prefs["GimmickTutorialNOT_BREAK_STONE"]);
 		var again = Play(run, "wait 1; show GimmickPanel");
@@ -462,7 +463,8 @@ public class StageTests
 	{
 		var run = new GameRun(Stage(5, B(N(0, 2, 1), N(1, 2, 1), N(3, 3, 0), N(3, 1, 2), N(2, 1, 0), N(4, 4, 2), new[] { 2, 2, 9, 2 }),
 			W(new[] { 1, 1 }, new[] { 2, 1 }, null), 0, null, "DYNAMITE"));
-		var s = Shows(Play(run, "wait 1; show GimmickPanel; tap GimmickOkButton; show Board; drag 0 0 3; wait 1.5; show Board"));
+		var o = Play(run, "wait 1; show GimmickPanel; tap GimmickOkButton; show Board; drag 0 0 3; wait 1.5; show Board");
+		var s = Shows(o);
 		Assert.Contains("GimmickText \"When destroying it destroys the panels in all directions.\"", s[0]);
 		Assert.Equal("1 1 D9 . .", Row(s[1], 2));
 		Assert.Equal(4 + 9, Score(s[2]));
@@ -470,6 +472,7 @@ public class StageTests
 		for (int y = 0; y < 4; y++)
 			Assert.Equal(". . . . .", Row(s[2], y));
 		Assert.Contains("Board [board] anim Shake", s[2]);
+		Assert.Contains("sound: dynamiteSe", o);
 	}
 
 	[Fact]

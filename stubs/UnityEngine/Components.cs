@@ -106,10 +106,10 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop;
 		public bool isPlaying;
-		public AudioClip lastOneShot;
+		public readonly List<AudioClip> oneShots = new List<AudioClip>(); // every one-shot since the host last read them, in call order
 		public void Play() => isPlaying = clip;
 		public void Stop() => isPlaying = false;
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => lastOneShot = clip;
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => oneShots.Add(clip);
 	}
 
 	public static class AudioListener
