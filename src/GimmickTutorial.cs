@@ -34,6 +34,8 @@ public class GimmickTutorial : MonoBehaviour {
     public void DispTutorial(DefaultSquare.SQUARE_TYPE type)
     {
         // スクエアに対応する説明文を表示する
+        // Only the unbreakable stone is tinted, so every gimmick starts from white.
+        img.color = Color.white;
         switch (type)
         {
             // 爆発して周囲を破壊するギミック
@@ -60,8 +62,7 @@ public class GimmickTutorial : MonoBehaviour {
             case DefaultSquare.SQUARE_TYPE.STONE:
                 img.sprite = gimmickImages[0];
                 break;
-            // This is the only case that sets img.color, and other cases never reset it, so the
-            // tint carries over to later gimmicks shown in this panel.
+            // This is the only case that tints img.color; it is reset to white above for the rest.
             case DefaultSquare.SQUARE_TYPE.NOT_BREAK_STONE:
                 img.sprite = gimmickImages[1];
                 // Color takes components from 0 to 1, so these values saturate to full yellow with

@@ -347,6 +347,7 @@ public class GoogleMobileAdManager : MonoBehaviour
                 size = AdSize.Banner;
             }
 
+            DestroyBanner();
             bannerView = new BannerView(bannerAndroidId, size, pos);
 
             bannerView.OnAdFailedToLoad += BannerFailtoLoad;
@@ -395,11 +396,11 @@ public class GoogleMobileAdManager : MonoBehaviour
         return isInterstitialLoaded;
     }
 
-    static void HandleInterstitialClosed(object sender, System.EventArgs e)
+    void HandleInterstitialClosed(object sender, System.EventArgs e)
     {
         isDisplayInterstitial = false;
-        interstitial.Destroy();
-        interstitial.LoadAd(createAdRequest());
+        // A shown interstitial can't load again, so a new one replaces it.
+        RequestInterstitial();
 
         if(interstitialClosedEvent!=null)
         {
@@ -434,6 +435,7 @@ public class GoogleMobileAdManager : MonoBehaviour
         if (bannerView != null)
         {
             bannerView.Destroy();
+            bannerView = null;
         }
     }
 

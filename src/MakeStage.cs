@@ -164,11 +164,11 @@ public class MakeStage : MonoBehaviour
         {
             FallCount += stageNum - 6;
         }
-        else if (hundred == 0 && ten < 1 && stageNum <= 11)
+        else if (hundred == 0 && i < 14 && stageNum <= 11)
         {
             ExchangeCount += stageNum - 9;
         }
-        else if (hundred == 0 && ten < 1 && stageNum <= 13)
+        else if (hundred == 0 && i < 14 && stageNum <= 13)
         {
             DynamiteCount += stageNum - 11;
         }
@@ -411,7 +411,7 @@ public class MakeStage : MonoBehaviour
             }
 
 
-            stageData += "},"+ deleteNormaColorA+","+deleteNormaCountA+"," + deleteNormaColorB + "," + deleteNormaCountB+","+ deleteNormaColorC + "," + deleteNormaCountC +","+deleteNormaColorD+","+deleteNormaCountD+","+ group3Rate +
+            stageData += "},"+ deleteNormaColorA+","+deleteNormaCountA+"," + deleteNormaColorB + "," + deleteNormaCountB+","+ deleteNormaColorC + "," + deleteNormaCountC +","+deleteNormaColorD+","+deleteNormaCountD+","+ group3Rate.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                "f)),\n";
             // The list is cleared before a retry, so a regenerated stage starts from an empty
             // board.

@@ -41,7 +41,7 @@ public class NumberGroupController : MonoBehaviour {
 		if (!gm.isPlaying || !IsDraggable) {
 			// If the game ends mid-drag, undoes the pickup scaling and returns the piece to its
 			// reserve slot.
-			if (gm.isFinished && IsGrasping) {
+			if (gm.isFinished && IsGrasping && isPicked) {
 				this.DropOff ();
 				transform.localPosition = Vector2.zero;
 			}

@@ -32,7 +32,7 @@ public class ObstacleController : NumberController {
 	}
 
 	public void Damage(int damage){
-		if (this.number == 99) {
+		if (this.number >= 99) {
 			return;
 		}
 		SetNumber (number - damage);

@@ -14,8 +14,8 @@ public static class ProbabilityCalclator {
 	/// </summary>
 	public static bool DetectFromPercent(float percent){
 		int keta = 0;
-		if (percent.ToString ().IndexOf (".") > 0) {
-			keta = percent.ToString().Split ('.')[1].Length;
+		if (percent.ToString (System.Globalization.CultureInfo.InvariantCulture).IndexOf (".") > 0) {
+			keta = percent.ToString(System.Globalization.CultureInfo.InvariantCulture).Split ('.')[1].Length;
 		}
 		int fractionalDigitsNum = (int)Mathf.Pow (10, keta);
 		int max = 100 * fractionalDigitsNum;

@@ -64,7 +64,7 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
-	// Shared load logic: a later load or Destroy cancels a pending one.
+	// Shared load logic: a later load or Destroy cancels a pending one, and a destroyed ad loads no more.
 	public abstract class Ad
 	{
 		public event EventHandler<EventArgs> OnAdLoaded;
@@ -73,6 +73,7 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> OnAdClosed;
 		protected bool loaded;
 		int loads;
+		bool destroyed;
 
 		protected abstract string Kind { get; }
 
@@ -80,6 +81,7 @@ namespace GoogleMobileAds.Api
 		{
 			int n = ++loads;
 			loaded = false;
+			if (destroyed) return;
 			AdRunner.NextFrame(() =>
 			{
 				if (n != loads) return;
@@ -101,6 +103,7 @@ namespace GoogleMobileAds.Api
 		{
 			loads++;
 			loaded = false;
+			destroyed = true;
 		}
 
 		protected void Opened()

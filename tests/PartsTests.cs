@@ -176,9 +176,9 @@ namespace PartsTests
 		[Fact]
 		public void Job15_ResumeShowsAnInterstitialExceptTheFirstTimeAndAfterAnAd()
 		{
-			var o = Play(GameRun.Returning(), "wait 0.5" + string.Concat(Enumerable.Repeat("; pause; resume", 8)));
+			var o = Play(GameRun.Returning(), "wait 0.5" + string.Concat(Enumerable.Repeat("; pause; resume", 12)));
 			var shown = After(o, "resume").Select((s, i) => (s, i)).Where(x => x.s.Contains("ads: interstitial shown")).Select(x => x.i);
-			Assert.Equal(new[] { 4, 8 }, shown);
+			Assert.Equal(new[] { 4, 8, 12 }, shown);
 		}
 
 		[Fact]
@@ -263,6 +263,9 @@ namespace PartsTests
 			var stages = Regex.Matches(text, @"^//Stage(\d+)$", RegexOptions.Multiline).Select(m => int.Parse(m.Groups[1].Value));
 			Assert.Equal(Enumerable.Range(3, 298), stages);
 			Assert.Equal(298, Count(text, "new NormalMapStage("));
+			// Stages 11-14 bring in the exchange square, then dynamite.
+			foreach (var (no, type) in new[] { (11, "EXCHANGE"), (12, "EXCHANGE"), (13, "DYNAMITE"), (14, "DYNAMITE") })
+				Assert.Contains("SQUARE_TYPE." + type, Regex.Match(text, "//Stage" + no + "\n[^/]*").Value);
 		}
 	}
 
