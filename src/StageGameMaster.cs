@@ -820,7 +820,7 @@ public class StageGameMaster : GameMaster
     }
 
     /// <summary>
-    /// Counts matching neighbours of the same type-0 number, spreading out recursively. direction
+    /// Counts matching neighbours of the same plain number, spreading out recursively. direction
     /// stops the next step from going back where it came from. Right passes 2, which blocks left.
     /// Left passes 1, which blocks right. Up passes 4 and down passes 3. Depth is capped at
     /// colCount.
@@ -841,7 +841,7 @@ public class StageGameMaster : GameMaster
             SquareController nextSc = GetNextSquare(tmpX + 1, sc.Y);
             // Neighbours are looked up by coordinate, so every square in the bounds must exist in
             // squares.
-            if (nextSc.GetNumberController() && (int)nextSc.GetNumberController().Type == 0
+            if (nextSc.GetNumberController() && nextSc.GetNumberController().Type == NumberController.NUMBER_TYPE.NUMBER
                 && sc.GetNumberController().GetNumber() == nextSc.GetNumberController().GetNumber())
             {
                 matchSum++;
@@ -852,7 +852,7 @@ public class StageGameMaster : GameMaster
         if (direction != 2 && tmpX - 1 >= 0)
         {
             SquareController nextSc = GetNextSquare(tmpX - 1, sc.Y);
-            if (nextSc.GetNumberController() && (int)nextSc.GetNumberController().Type == 0
+            if (nextSc.GetNumberController() && nextSc.GetNumberController().Type == NumberController.NUMBER_TYPE.NUMBER
                 && sc.GetNumberController().GetNumber() == nextSc.GetNumberController().GetNumber())
             {
                 matchSum++;
@@ -864,7 +864,7 @@ public class StageGameMaster : GameMaster
         if (direction != 3 && tmpY + 1 < colCount)
         {
             SquareController nextSc = GetNextSquare(sc.X, tmpY + 1);
-            if (nextSc.GetNumberController() && (int)nextSc.GetNumberController().Type == 0
+            if (nextSc.GetNumberController() && nextSc.GetNumberController().Type == NumberController.NUMBER_TYPE.NUMBER
                 && sc.GetNumberController().GetNumber() == nextSc.GetNumberController().GetNumber())
             {
                 matchSum++;
@@ -875,7 +875,7 @@ public class StageGameMaster : GameMaster
         if (direction != 4 && tmpY - 1 >= 0)
         {
             SquareController nextSc = GetNextSquare(sc.X, tmpY - 1);
-            if (nextSc.GetNumberController() && (int)nextSc.GetNumberController().Type == 0
+            if (nextSc.GetNumberController() && nextSc.GetNumberController().Type == NumberController.NUMBER_TYPE.NUMBER
                 && sc.GetNumberController().GetNumber() == nextSc.GetNumberController().GetNumber())
             {
                 matchSum++;
@@ -940,7 +940,7 @@ public class StageGameMaster : GameMaster
             for (int row = 0; row < colCount; row++)
             {
                 if (squares[col, row].GetNumberController()
-                    && (int)squares[col, row].GetNumberController().Type == 0
+                    && squares[col, row].GetNumberController().Type == NumberController.NUMBER_TYPE.NUMBER
                     && !deleteList.Exists(c => c == squares[col, row]))
                 {
                     var tmpList = CheckXY(squares[col, row]);
@@ -965,7 +965,7 @@ public class StageGameMaster : GameMaster
             BreakNumber(squareList);
         }
 
-        if (deleteRegularNumRange > default(int))
+        if (deleteRegularNumRange > 0)
         {
             GetPointAllCheck(deleteRegularNumRange);
         }
@@ -985,9 +985,9 @@ public class StageGameMaster : GameMaster
             var nextSquareList = GetNextSquare(sc);
             foreach (var nextSquare in nextSquareList)
             {
-                if (nextSquare.GetNumberController() && (int)nextSquare.GetNumberController().Type != 0) //障害物確認
+                if (nextSquare.GetNumberController() && nextSquare.GetNumberController().Type != NumberController.NUMBER_TYPE.NUMBER) //障害物確認
                 {
-                    // Any number whose type is not 0 is cast to ObstacleController, so every
+                    // Any number whose type is not NUMBER is cast to ObstacleController, so every
                     // non-number piece must carry that component.
                     ObstacleController obs = (ObstacleController)nextSquare.GetNumberController();
                     obs.Damage(99);
@@ -1009,7 +1009,7 @@ public class StageGameMaster : GameMaster
 
     private void DropNumberExec(GameObject numObj)
     {
-        if ((int)numObj.GetComponent<NumberController>().Type == 0)
+        if (numObj.GetComponent<NumberController>().Type == NumberController.NUMBER_TYPE.NUMBER)
         {
             //消滅する時のエフェクトとかアニメーション
             numObj.GetComponent<Animator>().SetTrigger("Explode");
