@@ -104,12 +104,12 @@ public class GameMaster : MonoBehaviour
         {
             // High scores are kept per mode and size. Mode 1 on a 5-column board uses
             // "HighScore1_5".
-            var hp = PlayerPrefs.GetInt("HighScore" + mode + "_" + colCount, 0);
+            var highScore = PlayerPrefs.GetInt("HighScore" + mode + "_" + colCount, 0);
             CreateNumberGroupsOnReserve();
             PlayerPrefs.SetInt("PlayCount", PlayerPrefs.GetInt("PlayCount", 0) + 1);
-            highScoreText.text = hp.ToString();
+            highScoreText.text = highScore.ToString();
             if (resultBestText)
-                resultBestText.text = hp.ToString("#,##0");
+                resultBestText.text = highScore.ToString("#,##0");
             SetFirstNormas();    //ノルマを設定
             DispNorma();    //ノルマを表示
             speedHitPoint = 3;
@@ -872,9 +872,9 @@ public class GameMaster : MonoBehaviour
     }
     protected virtual void DispHighScore()
     {
-        var hp = PlayerPrefs.GetInt("HighScore" + mode + "_" + colCount, 0);
+        var highScore = PlayerPrefs.GetInt("HighScore" + mode + "_" + colCount, 0);
         // An equal score also counts as a high score and sets isHighScore.
-        if (hp <= score)//ハイスコアより高いとき
+        if (highScore <= score)//ハイスコアより高いとき
         {
             PlayerPrefs.SetInt("HighScore" + mode + "_" + colCount, score);
             highScoreText.text = score.ToString("#,##0");
@@ -935,16 +935,16 @@ public class GameMaster : MonoBehaviour
         float boardWidth = board.GetComponent<SpriteRenderer>().bounds.size.x;
         // Example with board width 5, offset 0.2 and 5 columns: (5 - 0.4)/5 - 0.2 = 0.72 per
         // square without gaps.
-        float squareDonkey = (boardWidth - squareOffset * 2) / colCount - squareOffset; //マスとマスの間隔を除いた1マスあたり
+        float squareSize = (boardWidth - squareOffset * 2) / colCount - squareOffset; //マスとマスの間隔を除いた1マスあたり
         // In the same example 0.92, the square plus one gap, which is also the step between square
         // centres.
         float squareWidth = (boardWidth - squareOffset * 2) / colCount;   //マスとマスの間隔まで含めた1マスあたり
-        float scaleRate = squareDonkey / square.GetComponent<SpriteRenderer>().bounds.size.x;//生成時にかける倍率
+        float scaleRate = squareSize / square.GetComponent<SpriteRenderer>().bounds.size.x;//生成時にかける倍率
         // 0.72*5 + 0.2*4 = 4.4, leaving (5 - 4.4)/2 = 0.3 margin on each side to centre the grid.
-        float usedBoardWidth = squareDonkey * colCount + squareOffset * (colCount - 1);
+        float usedBoardWidth = squareSize * colCount + squareOffset * (colCount - 1);
         Vector2 startPos = new Vector2(
-            board.transform.position.x - boardWidth / 2 + (boardWidth - usedBoardWidth) / 2 + squareDonkey / 2,
-            board.transform.position.y - boardWidth / 2 + (boardWidth - usedBoardWidth) / 2 + squareDonkey / 2
+            board.transform.position.x - boardWidth / 2 + (boardWidth - usedBoardWidth) / 2 + squareSize / 2,
+            board.transform.position.y - boardWidth / 2 + (boardWidth - usedBoardWidth) / 2 + squareSize / 2
         );
         for (int row = 0; row < colCount; row++)
         {
@@ -956,8 +956,8 @@ public class GameMaster : MonoBehaviour
                 Vector2 newPos = startPos;
                 // col never reaches colCount, so the modulo leaves it unchanged.
                 float tempCol = col % colCount;
-                newPos.x += (squareDonkey + squareOffset) * tempCol;
-                newPos.y += (squareDonkey + squareOffset) * row;
+                newPos.x += (squareSize + squareOffset) * tempCol;
+                newPos.y += (squareSize + squareOffset) * row;
                 tempObj.transform.localPosition = newPos;
                 tempObj.name = "Square_" + tempCol + "_" + row;
                 tempObj.transform.SetParent(board.transform);
@@ -973,7 +973,7 @@ public class GameMaster : MonoBehaviour
             }
         }
 
-        numberDistance = squareDonkey + squareOffset;
+        numberDistance = squareSize + squareOffset;
     }
 
     protected float squareOffset = 0.2f;//マス目同士の間隔
@@ -1197,18 +1197,18 @@ public class GameMaster : MonoBehaviour
         {
             if (reserveSquare[i].GetNumberGroup())
             {
-                NumberGroupController num = reserveSquare[i].GetNumberGroup();
+                NumberGroupController group = reserveSquare[i].GetNumberGroup();
                 // Reserve groups are saved with two or three numbers, matching what
                 // CreateNumberGroup produces.
-                if (num.GetNumbers().Count == 2)
-                    s.numbersInReserveSc[i] = new SaveNumberGroup(num.X, num.GetRotate(),
-                new SaveNumber[2]{new SaveNumber(num.GetNumbers()[0].X, num.GetNumbers()[0].Y,num.GetNumbers()[0].GetNumber(), num.GetNumbers()[0].Type, num.GetNumbers()[0].GetTarget()),
-                new SaveNumber(num.GetNumbers()[1].X, num.GetNumbers()[1].Y,num.GetNumbers()[1].GetNumber(), num.GetNumbers()[1].Type, num.GetNumbers()[1].GetTarget())});
-                else if (num.GetNumbers().Count == 3)
-                    s.numbersInReserveSc[i] = new SaveNumberGroup(num.X, num.GetRotate(),
-                new SaveNumber[3]{new SaveNumber(num.GetNumbers()[0].X, num.GetNumbers()[0].Y,num.GetNumbers()[0].GetNumber(), num.GetNumbers()[0].Type, num.GetNumbers()[0].GetTarget()),
-                new SaveNumber(num.GetNumbers()[1].X, num.GetNumbers()[1].Y,num.GetNumbers()[1].GetNumber(), num.GetNumbers()[1].Type, num.GetNumbers()[1].GetTarget()),
-                new SaveNumber(num.GetNumbers()[2].X, num.GetNumbers()[2].Y,num.GetNumbers()[2].GetNumber(), num.GetNumbers()[2].Type, num.GetNumbers()[2].GetTarget())});
+                if (group.GetNumbers().Count == 2)
+                    s.numbersInReserveSc[i] = new SaveNumberGroup(group.X, group.GetRotate(),
+                new SaveNumber[2]{new SaveNumber(group.GetNumbers()[0].X, group.GetNumbers()[0].Y,group.GetNumbers()[0].GetNumber(), group.GetNumbers()[0].Type, group.GetNumbers()[0].GetTarget()),
+                new SaveNumber(group.GetNumbers()[1].X, group.GetNumbers()[1].Y,group.GetNumbers()[1].GetNumber(), group.GetNumbers()[1].Type, group.GetNumbers()[1].GetTarget())});
+                else if (group.GetNumbers().Count == 3)
+                    s.numbersInReserveSc[i] = new SaveNumberGroup(group.X, group.GetRotate(),
+                new SaveNumber[3]{new SaveNumber(group.GetNumbers()[0].X, group.GetNumbers()[0].Y,group.GetNumbers()[0].GetNumber(), group.GetNumbers()[0].Type, group.GetNumbers()[0].GetTarget()),
+                new SaveNumber(group.GetNumbers()[1].X, group.GetNumbers()[1].Y,group.GetNumbers()[1].GetNumber(), group.GetNumbers()[1].Type, group.GetNumbers()[1].GetTarget()),
+                new SaveNumber(group.GetNumbers()[2].X, group.GetNumbers()[2].Y,group.GetNumbers()[2].GetNumber(), group.GetNumbers()[2].Type, group.GetNumbers()[2].GetTarget())});
             }
             else
             {
@@ -1433,16 +1433,16 @@ public class GameMaster : MonoBehaviour
         score = s.score;
         scoreText.text = score.ToString("#,##0");
         isHighScore = s.isHighScore;
-        int hp;
+        int highScore;
         // A save made during a high-score run shows its own score as best, since the stored best
         // already equals it.
         if (isHighScore)
-            hp = score;
+            highScore = score;
         else
-            hp = PlayerPrefs.GetInt("HighScore" + mode + "_" + colCount, 0);
-        highScoreText.text = hp.ToString("#,##0");
+            highScore = PlayerPrefs.GetInt("HighScore" + mode + "_" + colCount, 0);
+        highScoreText.text = highScore.ToString("#,##0");
         if (resultBestText)
-            resultBestText.text = hp.ToString("#,##0");
+            resultBestText.text = highScore.ToString("#,##0");
         resultScoreText.text = score.ToString("#,##0");
         deleteCount = s.deleteCount;
         // GetCoin adds to the current totals, which assumes coin is still 0 on load.

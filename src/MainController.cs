@@ -13,13 +13,13 @@ public class MainController : MonoBehaviour {
     {
         // Portrait aspect ratio. At 1080x2160 it is 2.0, which is above 16:9 (1.778), so the size
         // is scaled by 1.125 and the visible width stays the same as at 16:9.
-        float fall = (float)Screen.height / (float)Screen.width;
-        if (fall >= (16f / 9f))
+        float aspect = (float)Screen.height / (float)Screen.width;
+        if (aspect >= (16f / 9f))
         {
             Camera[] arC = FindObjectsOfType<Camera>();
             foreach (Camera c in arC)
             {
-                c.orthographicSize = c.orthographicSize * (fall / (16f / 9f));
+                c.orthographicSize = c.orthographicSize * (aspect / (16f / 9f));
             }
         }
     }

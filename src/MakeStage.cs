@@ -120,15 +120,15 @@ public class MakeStage : MonoBehaviour
         // turns, and ceil(40*0.99) = 40.
         turnLimit = deleteNormaCountA * 5;
         turnLimit = Mathf.CeilToInt(turnLimit * (1.0f - stageNum / 1000.0f));
-        int ximumDiff = Mathf.CeilToInt(turnLimit * 4.0f / 5.0f);
+        int maximumDiff = Mathf.CeilToInt(turnLimit * 4.0f / 5.0f);
 
         int scoreAdd = 10 + deleteNormaCountA / 10;
 
         // The three star thresholds each take the leftover-turn bonus, add goal times scoreAdd,
         // and round down to a multiple of 10. Each higher star assumes more turns are left over.
-        starPoints[0] = Mathf.FloorToInt(CalcBonus(Mathf.FloorToInt(turnLimit - ximumDiff*1.2f)) + deleteNormaCountA * scoreAdd) / 10 * 10;
-        starPoints[1] = Mathf.FloorToInt(CalcBonus(Mathf.FloorToInt(turnLimit - ximumDiff * 1.1f + ximumDiff * (stageNum / 10) * 0.003f)) + deleteNormaCountA * scoreAdd) / 10 * 10;
-        starPoints[2] = Mathf.FloorToInt(CalcBonus(Mathf.FloorToInt(turnLimit - ximumDiff + ximumDiff * (stageNum / 10) * 0.005f)) + deleteNormaCountA * scoreAdd) / 10 * 10;
+        starPoints[0] = Mathf.FloorToInt(CalcBonus(Mathf.FloorToInt(turnLimit - maximumDiff*1.2f)) + deleteNormaCountA * scoreAdd) / 10 * 10;
+        starPoints[1] = Mathf.FloorToInt(CalcBonus(Mathf.FloorToInt(turnLimit - maximumDiff * 1.1f + maximumDiff * (stageNum / 10) * 0.003f)) + deleteNormaCountA * scoreAdd) / 10 * 10;
+        starPoints[2] = Mathf.FloorToInt(CalcBonus(Mathf.FloorToInt(turnLimit - maximumDiff + maximumDiff * (stageNum / 10) * 0.005f)) + deleteNormaCountA * scoreAdd) / 10 * 10;
 
         if (ten >= 3) ten = 3;
         // The stage number is rebased to count within the current goal tier or hundred. Index 17
@@ -288,14 +288,14 @@ public class MakeStage : MonoBehaviour
             {
                 for (int notbreakStone = 0; notbreakStone < NotbreakStoneCount; notbreakStone++)
                 {
-                    DefaultSquare squArea = null;
+                    DefaultSquare square = null;
                     int tryCount = 0;
 
                     // Placement is retried up to 100 times. If it fails, the obstacle is skipped
                     // and the whole stage is regenerated.
                     while (true)
                     {
-                        squArea = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.NOT_BREAK_STONE);
+                        square = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.NOT_BREAK_STONE);
                         if (CheckAroundStone(X, Y)) { break; }
                         tryCount++;
                         if (tryCount >= 100)
@@ -307,7 +307,7 @@ public class MakeStage : MonoBehaviour
 
                     if (retry) continue;
 
-                    squares.Add(squArea);
+                    squares.Add(square);
                     stageData += "        new DefaultSquare(" + X + ", " + Y + ", " + "DefaultSquare.SQUARE_TYPE.NOT_BREAK_STONE"+",99" + ")," + "\n";
                 }
             }
@@ -316,11 +316,11 @@ public class MakeStage : MonoBehaviour
             {
                 for (int exchange = 0; exchange < ExchangeCount; exchange++)
                 {
-                    DefaultSquare squAre = null;
+                    DefaultSquare square = null;
                     int tryCount = 0;
                     while (true)
                     {
-                        squAre = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.EXCHANGE);
+                        square = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.EXCHANGE);
                         if (CheckAroundExchange(X, Y)) { break; }
                         tryCount++;
                         if (tryCount >= 100)
@@ -332,7 +332,7 @@ public class MakeStage : MonoBehaviour
 
                     if (retry) continue;
 
-                    squares.Add(squAre);
+                    squares.Add(square);
                     stageData += "        new DefaultSquare(" + X + ", " + Y + ", " + "DefaultSquare.SQUARE_TYPE.EXCHANGE" + ")," + "\n";
                 }
             }
@@ -352,11 +352,11 @@ public class MakeStage : MonoBehaviour
             {
                 for (int fall = 0; fall < FallCount; fall++)
                 {
-                    DefaultSquare squAre = null;
+                    DefaultSquare square = null;
                     int tryCount = 0;
                     while (true)
                     {
-                        squAre = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.FALL);
+                        square = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.FALL);
                         // The FALL square uses direction 1, so it checks the cell at Y-1.
                         if (CheckDirect(X, Y, 1, i + 1)) { break; }
                         tryCount++;
@@ -369,7 +369,7 @@ public class MakeStage : MonoBehaviour
 
                     if (retry) continue;
 
-                    squares.Add(squAre);
+                    squares.Add(square);
                     stageData += "        new DefaultSquare(" + X + ", " + Y + ", " + "DefaultSquare.SQUARE_TYPE.FALL" + ")," + "\n";
                 }
             }
@@ -378,7 +378,7 @@ public class MakeStage : MonoBehaviour
             {
                 for (int moved = 0; moved < MoveCount; moved++)
                 {
-                    DefaultSquare squAre = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.MOVE);
+                    DefaultSquare square = GetXY(ref X, ref Y, DefaultSquare.SQUARE_TYPE.MOVE);
                     int direct = 0;
                     int tryCount = 0;
                     while (true)
@@ -404,8 +404,8 @@ public class MakeStage : MonoBehaviour
 
                     if (retry) continue;
 
-                    squAre.value = direct;
-                    squares.Add(squAre);
+                    square.value = direct;
+                    squares.Add(square);
                     stageData += "        new DefaultSquare(" + X + ", " + Y + ", " + "DefaultSquare.SQUARE_TYPE.MOVE" + ","+ direct + ")," + "\n";
                 }
             }
