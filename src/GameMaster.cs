@@ -859,8 +859,7 @@ public class GameMaster : MonoBehaviour
     {
         // Linear search by coordinates returns null for positions off the board, which callers
         // test before use.
-        SquareController sc = Array.Find(squares.Cast<SquareController>().ToArray(), c => c.X == nextX && c.Y == nextY);
-        return sc;
+        return Array.Find(squares.Cast<SquareController>().ToArray(), c => c.X == nextX && c.Y == nextY);
     }
 
     public virtual void GetPoint(int point)  //ポイントを加算する
@@ -954,14 +953,12 @@ public class GameMaster : MonoBehaviour
                 Vector2 boardScSiz = tempObj.GetComponent<BoxCollider2D>().size;
                 tempObj.transform.localScale = new Vector2(scaleRate, scaleRate);
                 Vector2 newPos = startPos;
-                // col never reaches colCount, so the modulo leaves it unchanged.
-                float tempCol = col % colCount;
-                newPos.x += (squareSize + squareOffset) * tempCol;
+                newPos.x += (squareSize + squareOffset) * col;
                 newPos.y += (squareSize + squareOffset) * row;
                 tempObj.transform.localPosition = newPos;
-                tempObj.name = "Square_" + tempCol + "_" + row;
+                tempObj.name = "Square_" + col + "_" + row;
                 tempObj.transform.SetParent(board.transform);
-                tempObj.GetComponent<SquareController>().X = (int)tempCol;
+                tempObj.GetComponent<SquareController>().X = col;
                 tempObj.GetComponent<SquareController>().Y = row;
                 // The collider is widened to the full step and divided by the scale, so the gaps
                 // between squares still accept a drop.
@@ -1095,8 +1092,7 @@ public class GameMaster : MonoBehaviour
     public List<NumberController> GetNumbers(NumberController.NUMBER_TYPE type)
     {
         // FindAll returns a new list, so changes to it do not touch numbersInBoard.
-        List<NumberController> temp = numbersInBoard.FindAll(c => c.Type == type);
-        return temp;
+        return numbersInBoard.FindAll(c => c.Type == type);
     }
     public void ResetTimer()
     {
@@ -1266,10 +1262,8 @@ public class GameMaster : MonoBehaviour
             maxColorNumber = 3;
         if (maxColorNumber > 6)
             maxColorNumber = 6;
-        int nowsetnumber = 0;
         // The upper bound is exclusive, so +1 makes maxColorNumber itself reachable.
-        nowsetnumber = UnityEngine.Random.Range(1, maxColorNumber + 1);
-        return nowsetnumber;
+        return UnityEngine.Random.Range(1, maxColorNumber + 1);
 
     }
     protected void CreateNumber(int num, SquareController sc, bool isTarget)
@@ -1302,8 +1296,7 @@ public class GameMaster : MonoBehaviour
     }
     public SquareController GetSquare(int X, int Y)
     {
-        SquareController temp = System.Array.Find(squares.Cast<SquareController>().ToArray(), c => c.X == X && c.Y == Y);
-        return temp;
+        return System.Array.Find(squares.Cast<SquareController>().ToArray(), c => c.X == X && c.Y == Y);
     }
 
     public void DeleteSave()
@@ -1358,8 +1351,7 @@ public class GameMaster : MonoBehaviour
     {
         // The whole save group is stored as one JSON string under "Save", and PlayerPrefs.Save
         // writes it to disk right away.
-        string temp = JsonUtility.ToJson(sg);
-        PlayerPrefs.SetString("Save", temp);
+        PlayerPrefs.SetString("Save", JsonUtility.ToJson(sg));
         PlayerPrefs.Save();
     }
 

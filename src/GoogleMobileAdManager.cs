@@ -233,9 +233,8 @@ public class GoogleMobileAdManager : MonoBehaviour
 
     void InitMobileAds()
     {
-        string appId = string.Empty;
         // The Android id is used on every platform.
-        appId = ApplicationAndroidId;
+        string appId = ApplicationAndroidId;
 
         MobileAds.Initialize(appId);
     }
@@ -257,9 +256,7 @@ public class GoogleMobileAdManager : MonoBehaviour
 
     public void LoadMovieReward()
     {
-        string adId = string.Empty;
-
-        adId = ConfigMovieRewardAndroidAdId;
+        string adId = ConfigMovieRewardAndroidAdId;
 
         // With an empty id nothing loads and isMovieLoading stays false, so Update keeps calling
         // this every reLoadTime.
@@ -327,8 +324,7 @@ public class GoogleMobileAdManager : MonoBehaviour
 
     void RequestBanner()
     {
-        string bannerAndroidId = string.Empty;
-        bannerAndroidId = BannerAndroidAdId;
+        string bannerAndroidId = BannerAndroidAdId;
 
         if (bannerAndroidId != string.Empty)
         {

@@ -13,7 +13,7 @@ public class MainController : MonoBehaviour {
     {
         // Portrait aspect ratio. At 1080x2160 it is 2.0, which is above 16:9 (1.778), so the size
         // is scaled by 1.125 and the visible width stays the same as at 16:9.
-        float aspect = (float)Screen.height / (float)Screen.width;
+        float aspect = (float)Screen.height / Screen.width;
         if (aspect >= (16f / 9f))
         {
             Camera[] arC = FindObjectsOfType<Camera>();

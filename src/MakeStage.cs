@@ -243,11 +243,7 @@ public class MakeStage : MonoBehaviour
 
     private int GetNormalScore(int stageLevel)
     {
-        int score = 0;
-
-        score = stageLevel * 10;
-
-        return score;
+        return stageLevel * 10;
     }
     private void Make()
     {

@@ -297,7 +297,7 @@ public class MapStageController : MonoBehaviour
 		rect.anchorMin = new Vector2(0.5f, 1f);
 		//Posから逆算してなんとなくやってみる
 
-		scroll.verticalNormalizedPosition = (float)clearNo / (float)stageNodes.Count;
+		scroll.verticalNormalizedPosition = (float)clearNo / stageNodes.Count;
 
 		totalStarCountText.text = maxStar.ToString();
 		getStarCountText.text = getStar.ToString();

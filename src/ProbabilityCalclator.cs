@@ -4,8 +4,7 @@ using System.Collections.Generic;
 public static class ProbabilityCalclator {
 
 	public static bool DetectFromPercent(int percent){
-		float per = (float)percent;
-		return DetectFromPercent (per);
+		return DetectFromPercent ((float)percent);
 	}
 
 	/// <summary>

@@ -41,7 +41,7 @@ public class StageClearEffect : MonoBehaviour
         // Five fireworks start at y = -5, x spread over -4 to 4, and are rotated 90 degrees.
         for(int i = 0; i < 5; i++)
         {
-            GameObject fireworks = (GameObject)Instantiate(FireworksParticle, new Vector2(Random.Range(-4f, 4f), -5f), Quaternion.Euler(0, 0, 90));
+            GameObject fireworks = Instantiate(FireworksParticle, new Vector2(Random.Range(-4f, 4f), -5f), Quaternion.Euler(0, 0, 90));
             fireworks.transform.SetParent(this.transform);
         }
     }

@@ -229,9 +229,9 @@ public class StageGameMaster : GameMaster
         // 102. starPoints[2] must not be 0.
         float barWidth = starBar.GetComponent<RectTransform>().sizeDelta.x;
         starPos[0].GetComponent<RectTransform>().anchoredPosition = new Vector2(
-            barWidth * ((float)stage.conditions.starPoints[0] / (float)stage.conditions.starPoints[2]) + 2f, 0f);
+            barWidth * ((float)stage.conditions.starPoints[0] / stage.conditions.starPoints[2]) + 2f, 0f);
         starPos[1].GetComponent<RectTransform>().anchoredPosition = new Vector2(
-            barWidth * ((float)stage.conditions.starPoints[1] / (float)stage.conditions.starPoints[2]) + 2f, 0f);
+            barWidth * ((float)stage.conditions.starPoints[1] / stage.conditions.starPoints[2]) + 2f, 0f);
         stageNoText.text = "第" + (MapStageController.selectedStageNo + 1).ToString() + "面";
         clearStageNoText.text = "第" + (MapStageController.selectedStageNo + 1).ToString() + "面";
         gameoverStageNoText.text = "第" + (MapStageController.selectedStageNo + 1).ToString() + "面";
@@ -453,7 +453,7 @@ public class StageGameMaster : GameMaster
 
         // Fill is measured against the third threshold. Scores above it give a value over 1, which
         // Unity clamps.
-        starBar.fillAmount = (float)score / (float)stage.conditions.starPoints[2];
+        starBar.fillAmount = (float)score / stage.conditions.starPoints[2];
     }
     private void SetStarCount()
     {
@@ -737,12 +737,10 @@ public class StageGameMaster : GameMaster
             }
         }
 
-        int rndRealPos = 0;
-        rndRealPos = UnityEngine.Random.Range(0, maxColorNumber);
+        int rndRealPos = UnityEngine.Random.Range(0, maxColorNumber);
         // The result is a mapped colour, not the raw slot, so goals set through RandomiseColor in
         // Start can come up.
-        int rnd = RandomiseColor[rndRealPos];
-        return rnd;
+        return RandomiseColor[rndRealPos];
     }
 
     protected override void SetFirstNormas()
@@ -889,8 +887,6 @@ public class StageGameMaster : GameMaster
     private List<SquareController> CheckXY(SquareController sc)
     {
         var ret = new List<SquareController>();
-
-        int tmpX = sc.X;
 
         ret.Add(sc);
         // The +1 counts the starting square. With matchCount 3, a square needs two matching

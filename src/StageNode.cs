@@ -152,7 +152,7 @@ public class StageNode : MonoBehaviour {
 	/// </summary>
 	public void SetPresent(string itemName)
     {
-        GameObject gmObj = (GameObject)Instantiate(presentObj);
+        GameObject gmObj = Instantiate(presentObj);
         gmObj.transform.SetParent(gameObject.transform, false);
         // The prefab must have a Text on its first grandchild along the first-child chain, or this
         // throws.
