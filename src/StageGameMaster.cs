@@ -369,7 +369,6 @@ public class StageGameMaster : GameMaster
         numC.Y = sc.Y;
         numC.SetTarget(isTarget);
 
-        //add
         numbersInBoard.Add(numC);
 
         sc.SetNumber(numC, false, true);
@@ -436,7 +435,6 @@ public class StageGameMaster : GameMaster
 
     protected override void DispHighScore()
     {
-        //stub
     }
 
     private void DispStar()
@@ -1145,7 +1143,6 @@ public class StageGameMaster : GameMaster
         numC.X = sc.X;
         numC.Y = sc.Y;
 
-        //add
         numbersInBoard.Add(numC);
 
         sc.SetNumber(numC, false, true);
