@@ -382,10 +382,10 @@ public class MakeStage : MonoBehaviour
                         direct = UnityEngine.Random.Range(0, 4);
                         // These adjustments turn directions that point off the 5x5 board back
                         // inward. 0 moves +Y, 1 moves -Y, 2 moves -X, and 3 moves +X.
-                        if (direct == 0 && Y == (4)) direct = 1;
+                        if (direct == 0 && Y == 4) direct = 1;
                         else if (direct == 1 && Y == 0) { direct = 0; }
-                        else if (direct == 2 && X == (0)) direct = 3;
-                        else if (direct == 3 && X == (4)) { direct = 2;  }
+                        else if (direct == 2 && X == 0) direct = 3;
+                        else if (direct == 3 && X == 4) { direct = 2;  }
                         if (CheckDirect(X, Y, direct, i+1))
                         {
                             break;
